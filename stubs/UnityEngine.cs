@@ -206,8 +206,18 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Engine.now + time));
 
-        internal void Call(string method, params object[] args) =>
-            GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, args);
+        /// <summary>Calls a message method by name; as in Unity, an exception in it is logged and the game goes on.</summary>
+        internal void Call(string method, params object[] args)
+        {
+            try
+            {
+                GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                Console.Error.WriteLine(e.InnerException);
+            }
+        }
     }
 
     /// <summary>The host's part: Unity's player loop and physics messages, in fixed frames.</summary>
@@ -280,7 +290,18 @@ namespace UnityEngine
 
         internal static void Resume(IEnumerator routine)
         {
-            if (routine.MoveNext())
+            bool running;
+            try
+            {
+                running = routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                // As in Unity, the exception is logged and ends only this coroutine.
+                Console.Error.WriteLine(e);
+                running = false;
+            }
+            if (running)
             {
                 waiting.Add((routine, now + ((routine.Current as WaitForSeconds)?.seconds ?? 0), frames));
             }
