@@ -104,12 +104,16 @@ public class LevelScene
             : Vector3.Distance(at, points[points.Length - 1]) < 0.01f ? "on the seat" : "walking";
     }
 
+    /// <summary>Where each of the level's passenger slots stands, in slot order.</summary>
+    public string[] Places() => Enumerable.Range(0, Slots?.Length ?? 0).Select(Where).ToArray();
+
     public string Report(string after)
     {
-        StringBuilder text = new StringBuilder($"after {after}: {Slots?.Length ?? 0} passengers\n");
-        for (int i = 0; i < (Slots?.Length ?? 0); i++)
+        string[] places = Places();
+        StringBuilder text = new StringBuilder($"after {after}: {places.Length} passengers\n");
+        for (int i = 0; i < places.Length; i++)
         {
-            text.Append($"  slot {i}: {Where(i)}\n");
+            text.Append($"  slot {i}: {places[i]}\n");
         }
         AudioSource announcer = controller.thanxSound;
         text.Append($"  announced: {(announcer.isPlaying ? announcer.clip.name : "nothing")}\n");

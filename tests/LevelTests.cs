@@ -34,8 +34,6 @@ public class LevelTests
         return scene;
     }
 
-    static string[] Where(LevelScene scene) => Enumerable.Range(0, scene.Slots.Length).Select(scene.Where).ToArray();
-
     static string[] Expected(int count, System.Func<int, string> where) => Enumerable.Range(0, count).Select(where).ToArray();
 
     [Theory]
@@ -45,7 +43,7 @@ public class LevelTests
     {
         LevelScene scene = Start(level);
 
-        Assert.Equal(Expected(count, i => i < waiting ? "at the stop" : "hidden"), Where(scene));
+        Assert.Equal(Expected(count, i => i < waiting ? "at the stop" : "hidden"), scene.Places());
         for (int i = 0; i < waiting; i++)
         {
             Assert.Same(scene.passengerPaths[i], scene.passengers[i].GetComponent<splineMove>().pathContainer);
@@ -72,7 +70,7 @@ public class LevelTests
         Assert.False(scene.controller.gameplaySound.isPlaying);
 
         Engine.Advance(25);
-        Assert.Equal(new[] { "on the seat", "on the seat", "at the stop", "at the stop", "hidden", "hidden" }, Where(scene));
+        Assert.Equal(new[] { "on the seat", "on the seat", "at the stop", "at the stop", "hidden", "hidden" }, scene.Places());
         Assert.False(scene.controller.doorFront.GetBool("DoorOpen"));
         Assert.False(body.isKinematic);
         Assert.Equal("Station 6", scene.controller.thanxSound.clip.name);
@@ -88,9 +86,9 @@ public class LevelTests
         scene.Drive("Drop", 2);
         Assert.Equal("walking", scene.Where(0));
         Engine.Advance(7);
-        Assert.Equal(new[] { "at the stop", "at the stop" }, Where(scene).Take(2));
+        Assert.Equal(new[] { "at the stop", "at the stop" }, scene.Places().Take(2));
         Engine.Advance(21);
-        Assert.Equal(new[] { "hidden", "hidden" }, Where(scene).Take(2));
+        Assert.Equal(new[] { "hidden", "hidden" }, scene.Places().Take(2));
         Assert.Equal("Station 9", scene.controller.thanxSound.clip.name);
     }
 
@@ -153,11 +151,11 @@ public class LevelTests
         scene.Drive("Pick_2");
         int count = scene.Slots.Length;
 
-        Assert.Equal(Expected(count, i => i < group ? "on the seat" : "at the stop"), Where(scene));
+        Assert.Equal(Expected(count, i => i < group ? "on the seat" : "at the stop"), scene.Places());
         scene.Drive("Pick_3");
-        Assert.Equal(Expected(count, i => "on the seat"), Where(scene));
+        Assert.Equal(Expected(count, i => "on the seat"), scene.Places());
         scene.Drive("Drop_3");
-        Assert.Equal(Expected(count, i => i < count - 2 ? "on the seat" : "hidden"), Where(scene));
+        Assert.Equal(Expected(count, i => i < count - 2 ? "on the seat" : "hidden"), scene.Places());
     }
 
     [Fact]
@@ -249,7 +247,7 @@ public class LevelTests
         scene.Drive("Pickup");
 
         scene.Drive("FinalDrop", 12);
-        Assert.Equal(new[] { "at the stop", "at the stop" }, Where(scene));
+        Assert.Equal(new[] { "at the stop", "at the stop" }, scene.Places());
         Assert.Equal(2, Timer.GameOverChecker);
         Assert.True(scene.controller.completePanel.activeSelf);
     }
