@@ -50,7 +50,7 @@ public class PassengersController : MonoBehaviour
     private PathManager[] passengersPath;
     public AudioClip[] stationNames;
 
-    private AudioClip thnxN;
+    private AudioClip thanxClip;
     private bool rotateCamera = false;
 
     /// <summary>
@@ -105,7 +105,7 @@ public class PassengersController : MonoBehaviour
         
         // Keeps the inspector clip before stops overwrite thanxSound.clip with station names.
         // LevelComplete restores it from here.
-        thnxN = thanxSound.clip;
+        thanxClip = thanxSound.clip;
     }
 
     private void StartInitial()
@@ -212,19 +212,19 @@ public class PassengersController : MonoBehaviour
     }
 
     /// <summary>
-    /// Finds Passenger_1 … Passenger_index by tag, hides them all, then shows the first group at
+    /// Finds Passenger_1 … Passenger_count by tag, hides them all, then shows the first group at
     /// the first stop. Tags must exist for every slot or the lookup returns null.
     /// </summary>
-    IEnumerator PassengersInit(int index)
+    IEnumerator PassengersInit(int count)
     {
-        passengers = new GameObject[index];
-        passengerAnimators = new Animator[index];
+        passengers = new GameObject[count];
+        passengerAnimators = new Animator[count];
 
         // Gives the scene time to settle before the tag lookup, and keeps the passengersPath read
         // after StartInitial.
         yield return new WaitForSeconds(0.75f);
 
-        for (int i = 0; i < index; i++)
+        for (int i = 0; i < count; i++)
         {
             passengers[i] = GameObject.FindGameObjectWithTag("Passenger_" + (i + 1));
             passengerAnimators[i] = passengers[i].GetComponent<Animator>();
@@ -1019,7 +1019,7 @@ public class PassengersController : MonoBehaviour
         rotateCamera = true;
         gameplaySound.Stop();
 
-        thanxSound.clip = thnxN;
+        thanxSound.clip = thanxClip;
         thanxSound.Play();
         // Timer reads these statics. 2 marks the level as completed.
         Timer.GameOverChecker = 2;
