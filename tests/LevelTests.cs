@@ -9,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// PassengersController's jobs and the rules they rest on, through the example's level scene on the engine
-/// stand-in's loop. The statics that the scripts and the stand-ins share are reset before each test.
+/// PassengersController's level start, stops, level end and music setting, and the rules they rest on, through the
+/// example's level scene on the engine stand-in's loop. The statics that the scripts and the stand-ins share are reset before each test.
 /// </summary>
 public class LevelTests
 {
